@@ -1,4 +1,5 @@
 using Autofac;
+using Plugin.App.Interfaces;
 using Plugin.App.Wpf.ViewModels;
 using Plugin.Sdk.Wpf.Enums;
 using Plugin.Sdk.Wpf.Extensions;

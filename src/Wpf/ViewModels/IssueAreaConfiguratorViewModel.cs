@@ -22,6 +22,7 @@ using ReactiveUI;
 using ReactiveUI.Fody.Helpers;
 using Resto.Front.Api.UI;
 using Serilog;
+using IEnableLogger = Splat.IEnableLogger;
 
 namespace Plugin.App.Wpf.ViewModels;
 
