@@ -81,10 +81,11 @@ namespace Plugin.Sdk.Services
 
         public void Save(T config)
         {
+            var path = PathOf(ConfigFileName);
             Directory.CreateDirectory(_integrationService.ConfigsDirectory);
-            using (var stream = File.Create(PathOf(ConfigFileName)))
+            using (var stream = File.Create(path))
                 Serializer.Serialize(stream, config);
-            _appCache.Add(PathOf(ConfigFileName), config);
+            _appCache.Add(path, config);
         }
     }
 }
