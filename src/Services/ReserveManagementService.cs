@@ -40,13 +40,16 @@ public class ReserveManagementService : IReserveManagementService
     {
         // An order number that is already queued is ignored. An order that has already left the
         // queue for a platform can be queued again.
-        if (_queue.Any(x => x.OrderNumber == orderNumber))
+        lock (_queue)
         {
-            _logger.Information("Заказ {OrderNumber} уже находится в очереди", orderNumber);
-            return;
+            if (_queue.Any(x => x.OrderNumber == orderNumber))
+            {
+                _logger.Information("Заказ {OrderNumber} уже находится в очереди", orderNumber);
+                return;
+            }
+                
+            _queue.Enqueue(new PlatformContent { OrderNumber = orderNumber, Text = text });
         }
-            
-        _queue.Enqueue(new PlatformContent { OrderNumber = orderNumber, Text = text });
             
         _logger.Information("Заказ {OrderNumber} помещен в очередь", orderNumber);
             
@@ -108,26 +111,31 @@ public class ReserveManagementService : IReserveManagementService
     /// </summary>
     public void ClearReserves()
     {
-        var availableIps = _configurationService.Get().GetParsedIps();
-        availableIps.ForEach(ip =>
+        // Runs under the queue lock, as RefreshReserves does, so the activation times are not
+        // read while a reserve updates them.
+        lock (_queue)
         {
-            // Addresses are only added to this dictionary, never removed, so a platform stays
-            // tracked after it is cleared.
-            if (!_lastActivationTimes.ContainsKey(ip))
-                return;
+            var availableIps = _configurationService.Get().GetParsedIps();
+            availableIps.ForEach(ip =>
+            {
+                // Addresses are only added to this dictionary, never removed, so a platform stays
+                // tracked after it is cleared.
+                if (!_lastActivationTimes.ContainsKey(ip))
+                    return;
 
-            var platformResponse = _communicationService.GetPlatformInfo(ip);
-            if (platformResponse == null)
-                return;
+                var platformResponse = _communicationService.GetPlatformInfo(ip);
+                if (platformResponse == null)
+                    return;
 
-            if (platformResponse.State == PlatformState.None)
-                return;
+                if (platformResponse.State == PlatformState.None)
+                    return;
                 
-            if (platformResponse.LastActivation == _lastActivationTimes[ip])
-                return;
+                if (platformResponse.LastActivation == _lastActivationTimes[ip])
+                    return;
 
-            _communicationService.ClearPlatform(ip);
-            _logger.Information("С платформы {IP} снят резерв", ip);
-        });
+                _communicationService.ClearPlatform(ip);
+                _logger.Information("С платформы {IP} снят резерв", ip);
+            });
+        }
     }
 }
