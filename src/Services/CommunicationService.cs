@@ -48,7 +48,7 @@ public class CommunicationService : ICommunicationService
         if (response.ErrorException != null)
             _logger.Error(response.ErrorException, "Запрос на установку данных на платформе {IPAddress} вернул ошибку. ErrorMessage: {ErrorMessage}", ipAddress, response.ErrorMessage);
 
-        if (response.StatusCode != System.Net.HttpStatusCode.OK)
+        if (response.StatusCode != HttpStatusCode.OK)
             return false;
 
         return true;
@@ -71,7 +71,7 @@ public class CommunicationService : ICommunicationService
 
         // A failed clear is only logged. The next tick tries again if LastActivation still
         // differs.
-        if (response.StatusCode != System.Net.HttpStatusCode.OK)
+        if (response.StatusCode != HttpStatusCode.OK)
             _logger.Warning("Не удалось очистить платформу {IP} от резерва", ipAddress);
     }
 }

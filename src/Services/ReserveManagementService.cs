@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net;
 using Client.IssueArea.Enums;
 using Plugin.App.Extensions;
 using Plugin.App.Interfaces;
@@ -21,7 +22,7 @@ public class ReserveManagementService : IReserveManagementService
     private readonly ICommunicationService _communicationService;
     private readonly ILogger _logger;
     private readonly Queue<PlatformContent> _queue;
-    private readonly Dictionary<System.Net.IPAddress, DateTime> _lastActivationTimes;
+    private readonly Dictionary<IPAddress, DateTime> _lastActivationTimes;
 
     public ReserveManagementService(
         BaseConfigurationService<IssueAreaConfig> configurationService,
@@ -33,7 +34,7 @@ public class ReserveManagementService : IReserveManagementService
         _logger = logger;
 
         _queue = new Queue<PlatformContent>();
-        _lastActivationTimes = new Dictionary<System.Net.IPAddress, DateTime>();
+        _lastActivationTimes = new Dictionary<IPAddress, DateTime>();
     }
 
     public void SetReserve(int orderNumber, string text)

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using LazyCache;
 using Plugin.App.Models;
 using Plugin.Sdk.Services;
@@ -24,7 +25,7 @@ public sealed class IssueAreaConfigurationService : BaseConfigurationService<Iss
         return new IssueAreaConfig
         {
             AutoIpsEnabled = true,
-            Ips = new System.Collections.Generic.List<string>()
+            Ips = new List<string>()
         };
     }
 }

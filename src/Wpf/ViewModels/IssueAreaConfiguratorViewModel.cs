@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Linq;
 using System.Net;
 using System.Reactive;
@@ -37,9 +39,9 @@ public class IssueAreaConfiguratorViewModel : ReactiveObject, IRoutableViewModel
 
     [Reactive] public string ManualIp { get; set; }
 
-    [Reactive] public System.Collections.ObjectModel.ObservableCollection<string> ManualIpCollection { get; set; }
+    [Reactive] public ObservableCollection<string> ManualIpCollection { get; set; }
 
-    [Reactive] public System.Collections.ObjectModel.ObservableCollection<string> AutoIpCollection { get; set; }
+    [Reactive] public ObservableCollection<string> AutoIpCollection { get; set; }
 
     [Reactive] public bool IsAutoIpsEnabled { get; set; }
 
@@ -151,7 +153,7 @@ public class IssueAreaConfiguratorViewModel : ReactiveObject, IRoutableViewModel
             {
                 // Blocks the pool thread for 3 seconds before the result is published.
                 Thread.Sleep(3000);
-                var autoIpList = new System.Collections.Generic.List<string>()
+                var autoIpList = new List<string>()
                 {
                     "192.168.10.14",
                     "192.168.10.16",
@@ -172,10 +174,10 @@ public class IssueAreaConfiguratorViewModel : ReactiveObject, IRoutableViewModel
                 {
                     Dispatcher.Invoke(() => _dialogService.ShowNotification("ОШИБКА",
                         "Не удалось обнаружить доступные IP адреса, проверьте подключение к интернету", "НАЗАД"));
-                    autoIpList = new System.Collections.Generic.List<string>();
+                    autoIpList = new List<string>();
                 }
 
-                Dispatcher.Invoke(() => AutoIpCollection = new System.Collections.ObjectModel.ObservableCollection<string>(autoIpList));
+                Dispatcher.Invoke(() => AutoIpCollection = new ObservableCollection<string>(autoIpList));
             }), RxApp.MainThreadScheduler);
     }
 
@@ -190,7 +192,7 @@ public class IssueAreaConfiguratorViewModel : ReactiveObject, IRoutableViewModel
             _config = _configurationService.Get();
 
             IsAutoIpsEnabled = _config.AutoIpsEnabled;
-            ManualIpCollection = new System.Collections.ObjectModel.ObservableCollection<string>(_config.Ips);
+            ManualIpCollection = new ObservableCollection<string>(_config.Ips);
         }, RxApp.MainThreadScheduler);
     }
 
