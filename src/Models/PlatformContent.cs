@@ -1,7 +1,7 @@
 namespace Plugin.App.Models;
 
 /// <summary>
-/// Color and Effect are never set by the code shown.
+/// Color and Effect are never set by this plug-in.
 /// </summary>
 public class PlatformContent
 {

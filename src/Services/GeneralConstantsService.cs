@@ -4,7 +4,7 @@ namespace Plugin.App.Services;
 
 /// <summary>
 /// Constants read through IGeneralConstantsService. PluginLicenseModuleId and ReleaseVersion come
-/// from the const fields above.
+/// from its const fields.
 /// </summary>
 public sealed class GeneralConstantsService : IGeneralConstantsService
 {
