@@ -27,9 +27,6 @@ public class CommunicationService : ICommunicationService
         if (platformResponse.ErrorException != null)
             _logger.Error(platformResponse.ErrorException, "Запрос на получение статуса платформы {IPAddress} вернул ошибку. ErrorMessage: {ErrorMessage}", ipAddress, platformResponse.ErrorMessage);
 
-        if (platformResponse.Data == null)
-            return null;
-            
         return platformResponse.Data;
     }
 
